@@ -1,9 +1,7 @@
 using System;
 using GoogleMobileAds.Api;
 using System.Linq;
-using UnityEngine.Networking;
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 /// Static helpers for ads, player preferences, board size and skin colours; InitializeAds must run

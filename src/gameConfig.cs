@@ -27,3 +27,5 @@ public class gameConfig
         
     }
 }
+
+public enum gameMode { Boom, Classic }

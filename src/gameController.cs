@@ -539,6 +539,7 @@ public class gameController : MonoBehaviour
             player = 1;
 
         blocksDiscard++;
+        StartCoroutine(tc.NextTurn(player));
 
         // Player 2 is the computer whenever playAlone is off.
         if (player == 2 && Core.Config.playAlone == false)
@@ -695,3 +696,8 @@ public class gameController : MonoBehaviour
         }
     }
 }
+
+// A new controller starts out Finished, which Update treats as the menu.
+public enum GameStatus { Finished, Playing }
+
+public enum ControlStatus { Waiting, Zooming, Horizontal, Vertical }

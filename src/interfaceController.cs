@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.Events;
-using UnityEngine.Networking;
-using UnityEngine.SceneManagement;
 using System.Linq;
 
 ///  INTERFACE CONTROLLER  ///
@@ -74,6 +71,7 @@ public class interfaceController : MonoBehaviour {
 	void Start () {
 		if(gc.useAds == true){
 			Core.PreloadRewardedVideo();
+			Core.PreloadInterstitial();
 		}
 
 		locked.SetActive(false);

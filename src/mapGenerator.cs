@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Builds each level's maze on a sizeX by sizeZ grid from a random walk starting at (1,1), then
@@ -471,17 +470,16 @@ public class mapGenerator : MonoBehaviour
             return d;
         }
 
-        //prevdir on up or down: pickup random dir of left or right
-        if (PrevDir == (int)Direction.Up || PrevDir == (int)Direction.Down)
+        //prevdir on left or right: pickup random dir of up or down
+        if (PrevDir == (int)Direction.Left || PrevDir == (int)Direction.Right)
         {
             bool up = PositionIsBlocked(SimulateNextPos(cp, Direction.Up));
             bool down = PositionIsBlocked(SimulateNextPos(cp, Direction.Down));
 
             if (up == false && down == false)
             {
-                // Yields the enum values 2 or 3. Which directions these are depends on the
-                // Direction declaration.
-                return (Direction)Random.Range(2, 4);
+                // Yields the enum values 0 or 1.
+                return (Direction)Random.Range(0, 2);
             }
 
             if (up == false)
@@ -494,16 +492,16 @@ public class mapGenerator : MonoBehaviour
             }
         }
 
-        //prevdir on left or right: pickup random dir of up or down
-        if (PrevDir == (int)Direction.Left || PrevDir == (int)Direction.Right)
+        //prevdir on up or down: pickup random dir of left or right
+        if (PrevDir == (int)Direction.Up || PrevDir == (int)Direction.Down)
         {
             bool left = PositionIsBlocked(SimulateNextPos(cp, Direction.Left));
             bool right = PositionIsBlocked(SimulateNextPos(cp, Direction.Right));
 
             if (left == false && right == false)
             {
-                // Yields the enum values 0 or 1.
-                return (Direction)Random.Range(0, 2);
+                // Yields the enum values 2 or 3, Left or Right.
+                return (Direction)Random.Range(2, 4);
             }
 
             if (left == false)
@@ -575,7 +573,7 @@ public class mapGenerator : MonoBehaviour
 
         while (FB != null && LB != null && (FB.GetComponent<Renderer>().isVisible == false || LB.GetComponent<Renderer>().isVisible == false))
         {
-            Camera.main.transform.Translate(Vector3.up * Time.deltaTime * camSpeed);
+            Camera.main.transform.Translate(Vector3.up * Time.deltaTime * camSpeed, Space.World);
             yield return null;
         }
     }
@@ -623,8 +621,7 @@ public class mapGenerator : MonoBehaviour
 
         PlayerPrefs.SetInt("POINTS", PlayerPrefs.GetInt("POINTS") - price);
         PlayerPrefs.SetInt("SKIN" + index, 1);
-        // This checks "SOUND", while level completion checks "SOUND_ON".
-        if (PlayerPrefs.GetInt("SOUND") == 1)
+        if (PlayerPrefs.GetInt("SOUND_ON") == 1)
         {
             Camera.main.GetComponent<AudioSource>().PlayOneShot(soundBuy);
         }
@@ -667,6 +664,8 @@ public class mapGenerator : MonoBehaviour
         skinsUserPoints.text = "Points: " + PlayerPrefs.GetInt("POINTS");
     }
 }
+
+public enum Direction { Up, Down, Left, Right }
 
 /// <summary>
 /// One grid cell. filled marks a wall, either the border or a cell walled off during the walk. done
