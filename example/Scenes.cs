@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 public static class Scenes
 {
-    internal static Transform canvas;
+    public static Transform canvas;
 
     public static void Tower()
     {
