@@ -105,23 +105,23 @@ public static class Play
     public static void Swipe(float dx, float dy)
     {
         Vector2 at = centre, step = new Vector2(dx * Screen.width / 400f, dy * Screen.height / 400f);
-        Touches(Finger(0, at, new Vector2(), TouchPhase.Began));
+        Touches(Finger(at, new Vector2(), TouchPhase.Began));
         for (int i = 0; i < 4; i++)
-            Touches(Finger(0, at += step, step, TouchPhase.Moved));
-        Touches(Finger(0, at, new Vector2(), TouchPhase.Ended));
+            Touches(Finger(at += step, step, TouchPhase.Moved));
+        Touches(Finger(at, new Vector2(), TouchPhase.Ended));
         Touches();
     }
 
     public static void Pinch(float distance)
     {
         Vector2 half = new Vector2(100, 0), step = new Vector2(distance / 8, 0);
-        Touches(Finger(0, centre - half, new Vector2(), TouchPhase.Began), Finger(1, centre + half, new Vector2(), TouchPhase.Began));
+        Touches(Finger(centre - half, new Vector2(), TouchPhase.Began), Finger(centre + half, new Vector2(), TouchPhase.Began));
         for (int i = 0; i < 4; i++)
         {
             half += step;
-            Touches(Finger(0, centre - half, step * -1, TouchPhase.Moved), Finger(1, centre + half, step, TouchPhase.Moved));
+            Touches(Finger(centre - half, step * -1, TouchPhase.Moved), Finger(centre + half, step, TouchPhase.Moved));
         }
-        Touches(Finger(0, centre - half, new Vector2(), TouchPhase.Ended), Finger(1, centre + half, new Vector2(), TouchPhase.Ended));
+        Touches(Finger(centre - half, new Vector2(), TouchPhase.Ended), Finger(centre + half, new Vector2(), TouchPhase.Ended));
         Touches();
     }
 
@@ -159,7 +159,7 @@ public static class Play
         Engine.Frame(frame);
     }
 
-    static Touch Finger(int id, Vector2 at, Vector2 delta, TouchPhase phase) => new Touch { fingerId = id, position = at, deltaPosition = delta, phase = phase };
+    static Touch Finger(Vector2 at, Vector2 delta, TouchPhase phase) => new Touch { position = at, deltaPosition = delta, phase = phase };
 
     static void Touches(params Touch[] touches)
     {

@@ -21,8 +21,6 @@ namespace UnityEngine
 
         public static void Destroy(Object o) { Engine.doomed.Add(o); }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)(Object)Engine.Clone((GameObject)(Object)original);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             GameObject go = Engine.Clone((GameObject)(Object)original);
