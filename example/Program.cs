@@ -25,6 +25,8 @@ public static class Program
             Console.Error.WriteLine("usage: dotnet run --project example -- tower|maze");
             Environment.Exit(2);
         }
+        // As in the engine, the scene's first frame runs before any button can be pressed.
+        Play.Frames(1);
 
         string line;
         while ((line = Console.ReadLine()) != null)

@@ -89,6 +89,9 @@ public class gameController : MonoBehaviour
     // START
     void Start()
     {
+        if (PlayerPrefs.GetInt("NO_ADS") == 1)
+            useAds = false;
+
         // Ads UMP implementation for GDPR
         if(useAds)
         {
@@ -471,6 +474,7 @@ public class gameController : MonoBehaviour
         explodeOn = (int)Core.Config.mode == 0 ? (Time.time + UnityEngine.Random.Range(minGameTime, maxGameTime)) : -1;
         gameStatus = GameStatus.Playing;
         player = 1;
+        StartCoroutine(tc.NextTurn(player));
         if (Core.Config.players == 1 && Core.Config.playAlone == false)
             Core.Config.players = 2;
         blocksDiscard = 0;

@@ -66,6 +66,10 @@ public class mapGenerator : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        if (PlayerPrefs.GetInt("NO_ADS") == 1)
+        {
+            this.useAds = false;
+        }
         Time.timeScale = this.gameSpeed;
         if (this.useAds)
         {

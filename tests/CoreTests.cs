@@ -1,4 +1,5 @@
 using System;
+using GoogleMobileAds.Api;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,31 @@ public class CoreTests : Game
         Core.InitPlayerPrefs();
         Assert.Equal(0, PlayerPrefs.GetInt("SKIN0"));
         Assert.Equal(installed, PlayerPrefs.GetString("INSTALLDATE"));
+    }
+
+    [Fact]
+    public void NoAdsSaved_NeitherGameShowsAnAdAndRewardsComeWithoutOne()
+    {
+        PlayerPrefs.SetInt("NO_ADS", 1);
+        PlayerPrefs.SetInt("TUTORIALDONE", 1);
+        Scenes.Tower();
+        Play.Frames(2);
+        Play.Call("interfaceController", "StartGame");
+        Play.Call("gameController", "GameOver");
+        Play.Call("interfaceController", "RequestRewarded", "1");
+        Assert.Equal(75, PlayerPrefs.GetInt("COINS"));
+        Assert.Null(BannerView.onScreen);
+
+        Engine.Reset();
+        PlayerPrefs.SetInt("NO_ADS", 1);
+        Scenes.Maze();
+        Play.Frames(300);
+        Play.Call("mapGenerator", "RepeatLevel");
+        Play.Call("mapGenerator", "RequestRewarded", "0");
+        Assert.Equal(250, PlayerPrefs.GetInt("POINTS"));
+        Assert.Null(BannerView.onScreen);
+        Assert.Equal(0, InterstitialAd.shownCount);
+        Assert.False(RewardBasedVideoAd.Instance.IsLoaded());
     }
 
     [Fact]

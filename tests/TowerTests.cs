@@ -141,6 +141,7 @@ public class TowerTests : Game
         Assert.NotNull(BannerView.onScreen);
         Assert.Equal(GameStatus.Playing, gc.gameStatus);
         Assert.Equal(2, Core.Config.players);
+        Assert.Equal("Player 1", gc.tc.turnLbl.text);
         Assert.True(ui.panelTutorial.activeSelf);
         float paused = Time.time;
         Play.Frames(10);
@@ -413,8 +414,11 @@ public class TowerTests : Game
             Play.Call("Purchaser", "RestorePurchases");
             Assert.Contains("RestorePurchases continuing: True", log.ToString());
 
+            Purchaser purchaser = Find<Purchaser>();
+            Assert.False(purchaser.ProductAlreadyPurchased("removeads"));
             Assert.Equal(PurchaseProcessingResult.Complete, UnityPurchasing.Deliver("removeads"));
             Assert.Equal(1, PlayerPrefs.GetInt("NO_ADS"));
+            Assert.True(purchaser.ProductAlreadyPurchased("removeads"));
         }
         finally
         {

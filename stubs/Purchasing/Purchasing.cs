@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP, not the store: only what Purchaser.cs calls. It initialises at once with the
 // configured products, none of them with a receipt, and answers every purchase unpaid. Only
-// UnityPurchasing.Deliver, called by a test itself, hands a purchase to ProcessPurchase.
+// UnityPurchasing.Deliver, called by a test itself, gives a product its receipt and hands the purchase
+// to ProcessPurchase.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -100,8 +101,12 @@ namespace UnityEngine.Purchasing
         }
 
         /// <summary>For a test's own call only: the store delivers a paid purchase of the product.</summary>
-        public static PurchaseProcessingResult Deliver(string productId) =>
-            listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = store.products.WithID(productId) });
+        public static PurchaseProcessingResult Deliver(string productId)
+        {
+            Product product = store.products.WithID(productId);
+            product.hasReceipt = true;
+            return listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
+        }
 
         class Store : IStoreController, IExtensionProvider, IAppleExtensions
         {
