@@ -436,7 +436,7 @@ public class gameController : MonoBehaviour
                 return;
             }
         }
-        else
+        else if (Input.touchCount != 2)
         {
             // With no fingers or three or more, the gesture lock is released.
             controlStatus = ControlStatus.Waiting;
@@ -478,7 +478,7 @@ public class gameController : MonoBehaviour
         if (Core.Config.players == 1 && Core.Config.playAlone == false)
             Core.Config.players = 2;
         blocksDiscard = 0;
-        floorsReached = Core.Config.initFloors;
+        floorsReached = Core.Config.initFloors > 0 ? Core.Config.initFloors : 12;
         qtyInRow = 0;
         ticTacDone = false;
     }
@@ -562,14 +562,13 @@ public class gameController : MonoBehaviour
         GameObject rndBlock = null;
         List<GameObject> blocksInFloor = new List<GameObject>();
         // The random search is capped. If no legal block is found, tries reaches 0 and the CPU
-        // makes no move.
+        // passes its turn without a move.
         int tries = 1500;
 
         yield return new WaitForSeconds(1.5f);
 
         while (tries > 0)
         {
-            tries--;
             rndBlock = allBlocks[UnityEngine.Random.Range(0, allBlocks.Count)];
             blocksInFloor = allBlocks.Where(b => b.GetComponent<blockController>().floorIndex == rndBlock.GetComponent<blockController>().floorIndex).ToList();
             bool blockCanMove = blockAllowed(rndBlock);
@@ -589,6 +588,7 @@ public class gameController : MonoBehaviour
                     }
                 }
             }
+            tries--;
         }
 
         if (tries > 0)
@@ -630,6 +630,10 @@ public class gameController : MonoBehaviour
             rndBlock.GetComponent<blockController>().falling = true;
             rndBlock.GetComponent<BoxCollider>().enabled = false;
             StartCoroutine(rndBlock.GetComponent<blockController>().initFadeOut());
+        }
+        else
+        {
+            TurnFinished(true);
         }
         yield return null;
     }

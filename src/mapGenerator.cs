@@ -198,6 +198,11 @@ public class mapGenerator : MonoBehaviour
 
             attemptsToGenerateMap--;
             StartCoroutine(CreateMap());
+            // A simulated walk runs over many frames, so only one map is tried.
+            if (Simulation)
+            {
+                break;
+            }
         }
 
         GameObject.FindGameObjectWithTag("playerController").GetComponent<controls>().LoadPlayerSkin();
@@ -298,6 +303,8 @@ public class mapGenerator : MonoBehaviour
                 //base points of the completed level were already given, add them once more
                 pointsEarned.text = "+" + (pointsOnHold * 2) + " points earned";
                 PlayerPrefs.SetInt("POINTS", PlayerPrefs.GetInt("POINTS") + pointsOnHold);
+                // Paid out, so a later double adds nothing.
+                pointsOnHold = 0;
             }
             
             if (type != 2)
@@ -463,13 +470,12 @@ public class mapGenerator : MonoBehaviour
         //is the initial movement
         if (PrevDir == -1)
         {
-            // Random.Range with integers excludes the upper bound, so this picks a value from 0 to
-            // 4. The value 4 is not one of the cases handled in SimulateNextPos and falls to the
-            // default step of z + 1.
-            Direction d = (Direction)Random.Range(0, 5);
+            // Random.Range with integers excludes the upper bound, so this picks one of the four
+            // directions, 0 to 3.
+            Direction d = (Direction)Random.Range(0, 4);
             while (PositionIsBlocked(SimulateNextPos(cp, d)))
             {
-                d = (Direction)Random.Range(0, 5);
+                d = (Direction)Random.Range(0, 4);
             }
             return d;
         }

@@ -13,7 +13,7 @@ public class scaleZoom : MonoBehaviour
     public int sleepBetweenMax;
     public bool oneShot;
 
-    float unit;
+    Vector3 unit;
     Vector3 originalSize;
     Vector3 targetSize;
 
@@ -24,7 +24,7 @@ public class scaleZoom : MonoBehaviour
         targetSize = originalSize + (originalSize * targetScale / 100f);
         // Step per tick. For example, a size of 1 with targetScale 10, duration 3000 and
         // refreshRate 50 grows by 0.1 over 60 ticks, about 0.00167 per tick.
-        unit = (targetSize.x - originalSize.x) / (duration / refreshRate);
+        unit = (targetSize - originalSize) / (duration / refreshRate);
 
         if (!oneShot)
         {
@@ -36,7 +36,7 @@ public class scaleZoom : MonoBehaviour
     {
         if (transform.localScale.x < targetSize.x)
         {
-            transform.localScale = new Vector3(transform.localScale.x + unit, transform.localScale.y + unit, transform.localScale.z + unit);
+            transform.localScale = transform.localScale + unit;
         }
         else
         {
@@ -48,7 +48,7 @@ public class scaleZoom : MonoBehaviour
     {
         if (transform.localScale.x > originalSize.x)
         {
-            transform.localScale = new Vector3(transform.localScale.x - unit, transform.localScale.y - unit, transform.localScale.z - unit);
+            transform.localScale = transform.localScale - unit;
         }
         else
         {

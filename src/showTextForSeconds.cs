@@ -21,6 +21,8 @@ public class showTextForSeconds : MonoBehaviour
         text.text = textToShow;
         // Alpha starts at zero so the fade-in begins from invisible.
         text.color = new Color(text.color.r, text.color.g, text.color.b, 0);
+        // A new text replaces one still fading, so the older fade-out cannot hide it.
+        StopAllCoroutines();
         StartCoroutine(DoEffect(fadeInDuration, timeToShow, fadeOutDuration));
     }
 
@@ -31,13 +33,15 @@ public class showTextForSeconds : MonoBehaviour
         while (timer < fadeInDuration)
         {
             timer += Time.deltaTime;
-            // Clamp01 keeps alpha at 1 even when the last frame overshoots the duration. A zero
-            // duration skips the loop, leaving the text at alpha 0 until the fade-out loop runs.
+            // Clamp01 keeps alpha at 1 even when the last frame overshoots the duration.
             float progress = Mathf.Clamp01(timer / fadeInDuration);
             float newAlpha = Mathf.Lerp(0, 1, progress);
             text.color = new Color(text.color.r, text.color.g, text.color.b, newAlpha);
             yield return null;
         }
+
+        // A zero duration skips the loop, so the text is shown at once.
+        text.color = new Color(text.color.r, text.color.g, text.color.b, 1);
 
         //await x seconds to perform fade out
         yield return new WaitForSeconds(timeToShow);

@@ -177,6 +177,11 @@ public class MazeTests : Game
         Assert.Equal(250 + 2 * earned, PlayerPrefs.GetInt("POINTS"));
         Assert.Equal("+" + 2 * earned + " points earned", mg.pointsEarned.text);
         Assert.True(mg.panelAddPoints.activeSelf && mg.RequestSkipButton.interactable);
+
+        // The level's points are doubled once, even after another reward.
+        Play.Call("mapGenerator", "RequestRewarded", "0");
+        Play.Call("mapGenerator", "RequestRewarded", "2");
+        Assert.Equal(500 + 2 * earned, PlayerPrefs.GetInt("POINTS"));
     }
 
     [Fact]

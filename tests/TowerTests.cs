@@ -227,6 +227,13 @@ public class TowerTests : Game
         Play.Frames(20);
         blockController taken = Tagged("block").Select(b => b.GetComponent<blockController>()).Single(c => c.pickedUp);
         Assert.Equal((0, 1), (taken.floorIndex, taken.floorPos));
+
+        // Every movable floor now holds a lone block, so the computer finds none and passes.
+        Play.Frames(60);
+        Play.Pull(1, 2, 400);
+        Assert.Equal(2, gc.player);
+        Play.Frames(60);
+        Assert.Equal(1, gc.player);
     }
 
     [Fact]
@@ -393,6 +400,10 @@ public class TowerTests : Game
         Assert.Equal(1, text.color.a);
         Play.Frames(120);
         Assert.Equal(0, text.color.a);
+
+        ui.addCoin.ShowIt("+2", 0f, 4f, 2f);
+        Play.Frames(1);
+        Assert.Equal(1, text.color.a);
     }
 
     [Fact]

@@ -205,6 +205,12 @@ namespace UnityEngine
             return c;
         }
 
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this))
+                c.done = true;
+        }
+
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.invokes.Add(new Engine.Invoke { owner = this, method = methodName, next = Time.time + time, rate = repeatRate });
