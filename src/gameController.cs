@@ -188,8 +188,7 @@ public class gameController : MonoBehaviour
     public void createTower()
     {
         allBlocks.Clear();
-        // Falls back to 12 floors when the setting is zero or negative.
-        int floors = Core.Config.initFloors > 0 ? Core.Config.initFloors : 12;
+        int floors = initFloors();
 
         // Get block size
         Vector3 newSize = this.blockObj.transform.localScale;
@@ -227,6 +226,14 @@ public class gameController : MonoBehaviour
         // floorsReached counts floors, so the next spawn goes one floor above the last index
         // built.
         floorsReached = floors;
+    }
+
+    /********************************************************************
+     ********************************************************************/
+    // Floors of the starting tower: the setting, or 12 when it is zero or negative
+    public int initFloors()
+    {
+        return Core.Config.initFloors > 0 ? Core.Config.initFloors : 12;
     }
 
     /********************************************************************
@@ -478,7 +485,7 @@ public class gameController : MonoBehaviour
         if (Core.Config.players == 1 && Core.Config.playAlone == false)
             Core.Config.players = 2;
         blocksDiscard = 0;
-        floorsReached = Core.Config.initFloors > 0 ? Core.Config.initFloors : 12;
+        floorsReached = initFloors();
         qtyInRow = 0;
         ticTacDone = false;
     }

@@ -223,7 +223,7 @@ public class interfaceController : MonoBehaviour {
 		
 		// Counts only the floors built above the starting tower. Example: 30 reached from 20
 		// initial floors gives 10.
-		int   floors = (gc.floorsReached - (Core.Config.initFloors > 0 ? Core.Config.initFloors : 12));
+		int   floors = (gc.floorsReached - gc.initFloors());
 		
 		finishBlocks.text = string.Format("You moved {0} blocks = {1}", gc.blocksDiscard, gc.blocksDiscard * 2);
 		finishFloors.text = string.Format("Yoy built {0} floors = {1}", floors,           floors          * 8);  
