@@ -150,7 +150,6 @@ public class gameController : MonoBehaviour
     public IEnumerator NewSpawnAtTop()
     {
         // Get block size
-        Vector3 newSize = this.blockObj.transform.localScale;
         var y = this.blockObj.transform.localScale.y;
         var z = this.blockObj.transform.localScale.z;
 
@@ -169,7 +168,7 @@ public class gameController : MonoBehaviour
 
         // Blocks sit side by side along the block depth z and climb by height y per floor. The
         // second block of floor 5 sits at x = z, y = 5y.
-        Vector3 myPosition = (orientation == 0 ? new Vector3(qtyInRow * z, 0 * y + floorsReached * y, z) : new Vector3(z, 0 * y + floorsReached * y, qtyInRow * z));
+        Vector3 myPosition = (orientation == 0 ? new Vector3(qtyInRow * z, floorsReached * y, z) : new Vector3(z, floorsReached * y, qtyInRow * z));
         allBlocks.Add(Instantiate(blockObj, myPosition, myRotation));
         allBlocks[allBlocks.Count - 1].GetComponent<blockController>().floorIndex = floorsReached;
         allBlocks[allBlocks.Count - 1].GetComponent<blockController>().floorPos = qtyInRow + 1;
@@ -191,7 +190,6 @@ public class gameController : MonoBehaviour
         int floors = initFloors();
 
         // Get block size
-        Vector3 newSize = this.blockObj.transform.localScale;
         var y = this.blockObj.transform.localScale.y;
         var z = this.blockObj.transform.localScale.z;
         var opGap = 0f;
@@ -476,9 +474,9 @@ public class gameController : MonoBehaviour
      ********************************************************************/
     public void InitNewGame()
     {
-        // Only mode 0 arms the bomb. A value of -1 means no explosion pending, and every check on
+        // Only Boom mode arms the bomb. A value of -1 means no explosion pending, and every check on
         // explodeOn also requires it to be above zero.
-        explodeOn = (int)Core.Config.mode == 0 ? (Time.time + UnityEngine.Random.Range(minGameTime, maxGameTime)) : -1;
+        explodeOn = Core.Config.mode == gameMode.Boom ? (Time.time + UnityEngine.Random.Range(minGameTime, maxGameTime)) : -1;
         gameStatus = GameStatus.Playing;
         player = 1;
         StartCoroutine(tc.NextTurn(player));
@@ -578,8 +576,7 @@ public class gameController : MonoBehaviour
         {
             rndBlock = allBlocks[UnityEngine.Random.Range(0, allBlocks.Count)];
             blocksInFloor = allBlocks.Where(b => b.GetComponent<blockController>().floorIndex == rndBlock.GetComponent<blockController>().floorIndex).ToList();
-            bool blockCanMove = blockAllowed(rndBlock);
-            if (blockCanMove)
+            if (blockAllowed(rndBlock))
             {
                 // If only 1 or 3 left on the floor, finish
                 if (blocksInFloor.Count == 3)

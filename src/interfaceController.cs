@@ -94,11 +94,11 @@ public class interfaceController : MonoBehaviour {
 	
 	/****************************** MODE ******************************/
 	public void setMode (int mode) {
-		int   oldMode = (int) Core.Config.mode;
+		gameMode oldMode = Core.Config.mode;
 		
 		Core.Config.mode = (gameMode) mode;
 		
-		if((int) Core.Config.mode != oldMode){
+		if(Core.Config.mode != oldMode){
 			gc.RefreshInitialScene(blocksMatF1[curDesignIndex], blocksMatF2[curDesignIndex], blocksMatF3[curDesignIndex]);
 		}
 		
