@@ -432,9 +432,6 @@ public class mapGenerator : MonoBehaviour
             //black square under the border
             Instantiate(emptyFloor, new Vector3(p.x, -0.51f, p.z), Quaternion.identity);
         }
-        foreach (GameObject go in GameObject.FindGameObjectsWithTag("block"))
-        {
-        }
 
         StartCoroutine(AdjustCameraToBlocks());
         player.transform.position = new Vector3(1, 0, 1);
@@ -569,19 +566,19 @@ public class mapGenerator : MonoBehaviour
 
     IEnumerator AdjustCameraToBlocks()
     {
-        GameObject FirstBlock = GameObject.FindGameObjectsWithTag("block").Where(ab => ab.transform.position.x == 0 && ab.transform.position.z == 0).FirstOrDefault();
-        GameObject LastBlock = GameObject.FindGameObjectsWithTag("block").Where(ab => ab.transform.position.x == sizeX - 1 && ab.transform.position.z == sizeZ - 1).FirstOrDefault();
+        GameObject firstBlock = GameObject.FindGameObjectsWithTag("block").Where(ab => ab.transform.position.x == 0 && ab.transform.position.z == 0).FirstOrDefault();
+        GameObject lastBlock = GameObject.FindGameObjectsWithTag("block").Where(ab => ab.transform.position.x == sizeX - 1 && ab.transform.position.z == sizeZ - 1).FirstOrDefault();
         // Helper cubes are placed 1.5 units beyond opposite corners, and the camera rises until
         // both are visible. This frames the whole grid with some margin. The corner blocks always
         // exist because border cells are filled.
-        GameObject FB = Instantiate(transpHelperCube, new Vector3(FirstBlock.transform.position.x - 1.5f, 0, FirstBlock.transform.position.z - 1.5f), Quaternion.identity);
-        GameObject LB = Instantiate(transpHelperCube, new Vector3(LastBlock.transform.position.x + 1.5f, 0, LastBlock.transform.position.z + 1.5f), Quaternion.identity);
+        GameObject firstHelper = Instantiate(transpHelperCube, new Vector3(firstBlock.transform.position.x - 1.5f, 0, firstBlock.transform.position.z - 1.5f), Quaternion.identity);
+        GameObject lastHelper = Instantiate(transpHelperCube, new Vector3(lastBlock.transform.position.x + 1.5f, 0, lastBlock.transform.position.z + 1.5f), Quaternion.identity);
 
         // Centres the camera over the grid. For example, an 8 by 6 grid gives a centre of (3.5,
         // 2.5).
         Camera.main.transform.position = new Vector3((allPos.Max(ap => ap.x) / 2f), Camera.main.transform.position.y, (allPos.Max(ap => ap.z) / 2f));
 
-        while (FB != null && LB != null && (FB.GetComponent<Renderer>().isVisible == false || LB.GetComponent<Renderer>().isVisible == false))
+        while (firstHelper != null && lastHelper != null && (firstHelper.GetComponent<Renderer>().isVisible == false || lastHelper.GetComponent<Renderer>().isVisible == false))
         {
             Camera.main.transform.Translate(Vector3.up * Time.deltaTime * camSpeed, Space.World);
             yield return null;
